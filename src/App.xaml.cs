@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace WordSearchAssistant
+{
+    public partial class App : Application
+    {
+    }
+}
