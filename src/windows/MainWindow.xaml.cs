@@ -1014,6 +1014,36 @@ namespace WordSearchAssistant.windows
         {
             ProgressBarFind.Value = e.ProgressPercentage;
         }
+        // вывод найденных слов после завершения фонового потока
+        private void bgwFind_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            if (e.Error != null)
+            {   // ошибка в потоке
+                MessageBox.Show(e.Error.Message, "Произошла ошибка");
+                Support.Log(SessionLog, "Произошла ошибка во время поиска слов", e.Error);
+                return;
+            }
+            // A cancelled search leaves Result null, so nothing is shown.
+            if (e.Result == null) return;
+
+            int col;
+            (Words, col) = ((List<WordRec>, int))e.Result;
+            ListViewResult.ItemsSource = Words;
+            LabelNumberOfWords.Content = "Слов: " + Words.Count;
+            LabelNumberOfPoints.Content = "Очков: " + Words.Sum(word => word.Points);
+            // The second column shows what the list is sorted by: lengths, or points otherwise.
+            if (col == Const.ColLengths)
+            {
+                GridViewResult.Columns[1].Header = "Длина";
+                GridViewResult.Columns[1].DisplayMemberBinding = new Binding("Len");
+            }
+            else
+            {
+                GridViewResult.Columns[1].Header = "Очки";
+                GridViewResult.Columns[1].DisplayMemberBinding = new Binding("Points");
+            }
+            Support.Log(SessionLog, "Поток поиска слов завершен");
+        }
 
         #endregion
 
@@ -1190,7 +1220,7 @@ namespace WordSearchAssistant.windows
                     // The Грааль dictionary is keyed by the first two characters of the reversed
                     // word; e.g. "кот" reverses to "ток" and uses key "то".
                     string t = new string(word.Word.Reverse().ToArray());
-                    DictionaryGraal[t[..2]].Remove(word.Word);
+                    DictionaryGraal[t[..2]].Remove(t);
                 }
                 catch { }
 
