@@ -106,7 +106,7 @@ namespace WordSearchAssistant.windows
 
         private void TextBoxNameFtp_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Space && e.Key == Key.Enter)
+            if (e.Key == Key.Space || e.Key == Key.Enter)
             {
                 e.Handled = true;
             }
@@ -125,7 +125,7 @@ namespace WordSearchAssistant.windows
 
         private void TextBoxIpFtp_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Space && e.Key == Key.Enter)
+            if (e.Key == Key.Space || e.Key == Key.Enter)
             {
                 e.Handled = true;
             }
@@ -156,7 +156,7 @@ namespace WordSearchAssistant.windows
 
         private void TextBoxPathFtp_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key == Key.Space && e.Key == Key.Enter)
+            if (e.Key == Key.Space || e.Key == Key.Enter)
             {
                 e.Handled = true;
             }
