@@ -16,14 +16,13 @@ namespace WordSearchAssistant.classes
             List<int> ks = new List<int>();
             int kv = 0;
             //проверяем сумму
-            if (karasInput.Sum == "")
+            if (!int.TryParse(karasInput.Sum, out int sum))
             {
                 output.Add("Не введена сумма очков");
                 return output;
             }
             else
             {
-                int.TryParse(karasInput.Sum, out int sum);
                 //добавляем коэффициенты
                 if (karasInput.K1 != "")
                 {
@@ -57,6 +56,8 @@ namespace WordSearchAssistant.classes
                 }
                 if (karasInput.Kvideo != "")
                     int.TryParse(karasInput.Kvideo, out kv);
+                // множитель 0 (или не число) не учитываем: на него делится сумма
+                ks.RemoveAll(k => k == 0);
 
                 if (ks.Count == 0)
                 {
@@ -66,6 +67,7 @@ namespace WordSearchAssistant.classes
                 if (kv != 0)
                     for (int i = 0, l = ks.Count; i < l; i++)
                         ks.Add(ks[i] + kv);
+                ks.RemoveAll(k => k == 0);
                 if (ks.Count == 1)
                 {
                     output.Add("Укажите не менее 2 коэффициентов");

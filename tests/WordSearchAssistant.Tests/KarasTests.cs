@@ -31,6 +31,9 @@ namespace WordSearchAssistant.Tests
                 Karas.FindCombinations(new KarasInput("100", "", "", "", "", "", "", "5")));
             Assert.Equal(new[] { "Укажите не менее 2 коэффициентов" },
                 Karas.FindCombinations(new KarasInput("100", "", "", "10", "", "", "", "")));
+            // A coefficient of 0 counts as not given, the one left is too few.
+            Assert.Equal(new[] { "Укажите не менее 2 коэффициентов" },
+                Karas.FindCombinations(new KarasInput("100", "10", "0", "", "", "", "", "")));
             Assert.Equal(new[] { "Нет вариантов для этих множителей" },
                 Karas.FindCombinations(new KarasInput("7", "10", "15", "", "", "", "", "")));
         }
