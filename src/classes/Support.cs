@@ -282,12 +282,15 @@ namespace WordSearchAssistant.classes
         /// <returns></returns>
         public static Image<Gray, byte> GetField(string imagePath)
         {
-            Image<Gray, byte> image = new Image<Gray, byte>(imagePath);
-            Image<Gray, byte> temp = ((System.Drawing.Bitmap)System.Drawing.Image.FromStream(Application.GetResourceStream(new Uri("images/templates/right.jpg", UriKind.Relative)).Stream)).ToImage<Gray, byte>();
+            using Image<Gray, byte> image = new Image<Gray, byte>(imagePath);
+            using var tempStream = Application.GetResourceStream(new Uri("images/templates/right.jpg", UriKind.Relative)).Stream;
+            using var tempBitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(tempStream);
+            using Image<Gray, byte> temp = tempBitmap.ToImage<Gray, byte>();
 
-            Image<Gray, byte> image2 = image.Resize(720, 720 * image.Height / image.Width, Inter.Linear);
+            using Image<Gray, byte> image2 = image.Resize(720, 720 * image.Height / image.Width, Inter.Linear);
             image2.ROI = new System.Drawing.Rectangle(670, 200, 50, image2.Height / 2);
-            var match = image2.Copy().MatchTemplate(temp, TemplateMatchingType.CcoeffNormed);
+            using Image<Gray, byte> image2Roi = image2.Copy();
+            using var match = image2Roi.MatchTemplate(temp, TemplateMatchingType.CcoeffNormed);
             match.MinMax(out _, out double[] max, out _, out System.Drawing.Point[] max_loc);
             int y1 = max_loc[0].Y + 48 + 200;
             if (max_loc[0].X > 10)
@@ -312,7 +315,9 @@ namespace WordSearchAssistant.classes
         {
             string[] result = new string[25];
 
-            Image<Gray, byte> alphabet = ((System.Drawing.Bitmap)System.Drawing.Image.FromStream(Application.GetResourceStream(new Uri("images/templates/alphabet.jpg", UriKind.Relative)).Stream)).ToImage<Gray, byte>();
+            using var alphabetStream = Application.GetResourceStream(new Uri("images/templates/alphabet.jpg", UriKind.Relative)).Stream;
+            using var alphabetBitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(alphabetStream);
+            using Image<Gray, byte> alphabet = alphabetBitmap.ToImage<Gray, byte>();
 
             var field2Size = field.Size;
             int n;
@@ -329,8 +334,9 @@ namespace WordSearchAssistant.classes
                 for (int j = 0; j < 5; j++)
                 {
                     field.ROI = new System.Drawing.Rectangle(20 + j * n, 20 + i * 136, 96, 96);
-                    Image<Gray, byte> temp = field.Copy();
-                    alphabet.MatchTemplate(temp, TemplateMatchingType.CcoeffNormed).MinMax(out _, out _, out _, out System.Drawing.Point[] max_loc_s);
+                    using Image<Gray, byte> temp = field.Copy();
+                    using var match = alphabet.MatchTemplate(temp, TemplateMatchingType.CcoeffNormed);
+                    match.MinMax(out _, out _, out _, out System.Drawing.Point[] max_loc_s);
                     int bukva = (max_loc_s[0].X + 20) / 96;
                     result[i * 5 + j] = Const.Alphabet[bukva];
                 }
@@ -368,23 +374,35 @@ namespace WordSearchAssistant.classes
                 x2Path = "images/templates/x2.jpg";
             }
             //word x3
-            Image<Gray, byte> c3Template = ((System.Drawing.Bitmap)System.Drawing.Image.FromStream(Application.GetResourceStream(new Uri(c3Path, UriKind.Relative)).Stream)).ToImage<Gray, byte>();
-            field.MatchTemplate(c3Template, TemplateMatchingType.CcoeffNormed).MinMax(out _, out _, out _, out max_loc);
+            using var c3Stream = Application.GetResourceStream(new Uri(c3Path, UriKind.Relative)).Stream;
+            using var c3Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(c3Stream);
+            using Image<Gray, byte> c3Template = c3Bitmap.ToImage<Gray, byte>();
+            using var c3Match = field.MatchTemplate(c3Template, TemplateMatchingType.CcoeffNormed);
+            c3Match.MinMax(out _, out _, out _, out max_loc);
             int cx1 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //word x2
-            Image<Gray, byte> c2Template = ((System.Drawing.Bitmap)System.Drawing.Image.FromStream(Application.GetResourceStream(new Uri(c2Path, UriKind.Relative)).Stream)).ToImage<Gray, byte>();
-            field.MatchTemplate(c2Template, TemplateMatchingType.CcoeffNormed).MinMax(out _, out _, out _, out max_loc);
+            using var c2Stream = Application.GetResourceStream(new Uri(c2Path, UriKind.Relative)).Stream;
+            using var c2Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(c2Stream);
+            using Image<Gray, byte> c2Template = c2Bitmap.ToImage<Gray, byte>();
+            using var c2Match = field.MatchTemplate(c2Template, TemplateMatchingType.CcoeffNormed);
+            c2Match.MinMax(out _, out _, out _, out max_loc);
             int cx2 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //letter x3
-            Image<Gray, byte> x3Template = ((System.Drawing.Bitmap)System.Drawing.Image.FromStream(Application.GetResourceStream(new Uri(x3Path, UriKind.Relative)).Stream)).ToImage<Gray, byte>();
-            field.MatchTemplate(x3Template, TemplateMatchingType.CcoeffNormed).MinMax(out _, out _, out _, out max_loc);
+            using var x3Stream = Application.GetResourceStream(new Uri(x3Path, UriKind.Relative)).Stream;
+            using var x3Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(x3Stream);
+            using Image<Gray, byte> x3Template = x3Bitmap.ToImage<Gray, byte>();
+            using var x3Match = field.MatchTemplate(x3Template, TemplateMatchingType.CcoeffNormed);
+            x3Match.MinMax(out _, out _, out _, out max_loc);
             int cx3 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //letter x2
-            Image<Gray, byte> x2Template = ((System.Drawing.Bitmap)System.Drawing.Image.FromStream(Application.GetResourceStream(new Uri(x2Path, UriKind.Relative)).Stream)).ToImage<Gray, byte>();
-            field.MatchTemplate(x2Template, TemplateMatchingType.CcoeffNormed).MinMax(out _, out _, out _, out max_loc);
+            using var x2Stream = Application.GetResourceStream(new Uri(x2Path, UriKind.Relative)).Stream;
+            using var x2Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(x2Stream);
+            using Image<Gray, byte> x2Template = x2Bitmap.ToImage<Gray, byte>();
+            using var x2Match = field.MatchTemplate(x2Template, TemplateMatchingType.CcoeffNormed);
+            x2Match.MinMax(out _, out _, out _, out max_loc);
             int cx2_2 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
 
             return (cx1, cx2, cx3, cx2_2);

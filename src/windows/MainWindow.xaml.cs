@@ -1467,7 +1467,7 @@ namespace WordSearchAssistant.windows
                         {
                             try
                             {
-                                var screen = Support.GetField(fileName);
+                                using var screen = Support.GetField(fileName);
                                 // An unusable screenshot is marked as seen so it is not tried
                                 // again, and polling continues.
                                 if (screen is null)
@@ -1537,7 +1537,7 @@ namespace WordSearchAssistant.windows
                         {
                             try
                             {
-                                var screen = Support.GetField(fileName);
+                                using var screen = Support.GetField(fileName);
                                 if (screen is null)
                                 {   // ошибка или недостаточная чистота распознавания
                                     oldFiles.Add(fileName);

@@ -9,7 +9,7 @@ using StbImageSharp;
 
 namespace Emgu.CV
 {
-    public class Image<TColor, TDepth> where TColor : struct
+    public class Image<TColor, TDepth> : IDisposable where TColor : struct
     {
         private readonly int fullWidth;
         private readonly int fullHeight;
@@ -39,6 +39,11 @@ namespace Emgu.CV
             fullHeight = height;
             data = new float[width * height];
             roi = new Rectangle(0, 0, width, height);
+        }
+
+        /// <summary>The pixels are managed memory: there is nothing to release.</summary>
+        public void Dispose()
+        {
         }
 
         public int Width => roi.Width;
