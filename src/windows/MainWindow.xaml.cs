@@ -1353,8 +1353,9 @@ namespace WordSearchAssistant.windows
                     newFiles.ExceptWith(oldFiles);
                     if (newFiles.Count != 0)
                     {
-                        // One new file is handled per poll; others wait for the next pass.
-                        string fileName = newFiles.ElementAt(0);
+                        // One new file is handled per poll; others wait for the next pass. One
+                        // that is not empty goes first, so a file that stays empty holds up none.
+                        string fileName = newFiles.FirstOrDefault(f => task.FtpClient.GetFileSize(task.FtpPath + f) != 0) ?? newFiles.ElementAt(0);
                         string localFile = task.LocalPath + "\\" + fileName;
                         // A server name such as "..\x.png" resolves outside the screenshot folder;
                         // it is skipped and marked as seen so it is not checked again.
@@ -1435,6 +1436,8 @@ namespace WordSearchAssistant.windows
                 // Files present when the worker starts are ignored; only screenshots saved
                 // afterwards are recognised.
                 var oldFiles = new HashSet<string>(Directory.GetFiles(input.LocalPath));
+                // Files whose reading threw, the last to throw at the end.
+                var failedFiles = new List<string>();
                 while (true)
                 {
                     if (BgwScreenshots.CancellationPending)
@@ -1460,10 +1463,11 @@ namespace WordSearchAssistant.windows
                     if (newFiles.Count != 0)
                     {
                         // One file is handled per pass; the rest wait for the next poll.
-                        string fileName = newFiles.ElementAt(0);
                         // A file that is still empty is neither marked nor read, so it is tried
-                        // again on later polls.
-                        if (new FileInfo(fileName).Length != 0) // ждем пока в файле что-то будет
+                        // again on later polls; it and a file whose reading threw do not hold
+                        // up the files after them.
+                        string fileName = newFiles.Where(f => new FileInfo(f).Length != 0).OrderBy(f => failedFiles.IndexOf(f)).FirstOrDefault();
+                        if (fileName != null) // ждем пока в файле что-то будет
                         {
                             try
                             {
@@ -1491,8 +1495,10 @@ namespace WordSearchAssistant.windows
                             catch (Exception exception)
                             {
                                 // On an exception the file is not marked as seen, so the same
-                                // screenshot is tried again after the delay.
+                                // screenshot is tried again after the delay, after the other new files.
                                 Support.Log(SessionLog, "Поток распознвания изображений прервался", exception);
+                                failedFiles.Remove(fileName);
+                                failedFiles.Add(fileName);
                                 Thread.Sleep(200);
                                 continue;
                             }
@@ -1507,6 +1513,7 @@ namespace WordSearchAssistant.windows
             {   // для Грааля
                 if (input != null && !Directory.Exists(input.LocalPath)) Directory.CreateDirectory(input.LocalPath);
                 var oldFiles = new HashSet<string>(Directory.GetFiles(input.LocalPath));
+                var failedFiles = new List<string>();
                 var screenLetters = new string[125];
                 // Грааль needs five screenshots, one per layer; counter counts the ones still
                 // missing.
@@ -1532,8 +1539,8 @@ namespace WordSearchAssistant.windows
 
                     if (newFiles.Count != 0)
                     {
-                        string fileName = newFiles.ElementAt(0);
-                        if (new FileInfo(fileName).Length != 0) // ждем пока в файле что-то будет
+                        string fileName = newFiles.Where(f => new FileInfo(f).Length != 0).OrderBy(f => failedFiles.IndexOf(f)).FirstOrDefault();
+                        if (fileName != null) // ждем пока в файле что-то будет
                         {
                             try
                             {
@@ -1570,6 +1577,8 @@ namespace WordSearchAssistant.windows
                             catch (Exception exception)
                             {
                                 Support.Log(SessionLog, "Поток распознвания изображений прервался", exception);
+                                failedFiles.Remove(fileName);
+                                failedFiles.Add(fileName);
                                 Thread.Sleep(200);
                                 continue;
                             }
