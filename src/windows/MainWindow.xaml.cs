@@ -1228,9 +1228,8 @@ namespace WordSearchAssistant.windows
                 // that is stripped below.
                 s += "\n" + word.Word;
             }
-            // With a single deleted word of up to two letters the text is at most 3 characters
-            // ("\n" plus two) and nothing is written.
-            if (s.Length <= 3) return;
+            // Without a word marked «Удалить» the text is empty and nothing is written.
+            if (s.Length == 0) return;
             s = s[1..];
             try
             {
