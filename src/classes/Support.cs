@@ -276,6 +276,16 @@ namespace WordSearchAssistant.classes
         }
 
         /// <summary>
+        /// Загружает шаблон из ресурсов; поток и картинка освобождаются сразу
+        /// </summary>
+        private static Image<Gray, byte> LoadTemplate(string path)
+        {
+            using var stream = Application.GetResourceStream(new Uri(path, UriKind.Relative)).Stream;
+            using var bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(stream);
+            return bitmap.ToImage<Gray, byte>();
+        }
+
+        /// <summary>
         /// Ищет таблицу Словоискателя на скриншоте экрана смартфона
         /// </summary>
         /// <param name="imagePath"></param>
@@ -283,9 +293,7 @@ namespace WordSearchAssistant.classes
         public static Image<Gray, byte> GetField(string imagePath)
         {
             using Image<Gray, byte> image = new Image<Gray, byte>(imagePath);
-            using var tempStream = Application.GetResourceStream(new Uri("images/templates/right.jpg", UriKind.Relative)).Stream;
-            using var tempBitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(tempStream);
-            using Image<Gray, byte> temp = tempBitmap.ToImage<Gray, byte>();
+            using Image<Gray, byte> temp = LoadTemplate("images/templates/right.jpg");
 
             using Image<Gray, byte> image2 = image.Resize(720, 720 * image.Height / image.Width, Inter.Linear);
             image2.ROI = new System.Drawing.Rectangle(670, 200, 50, image2.Height / 2);
@@ -315,9 +323,7 @@ namespace WordSearchAssistant.classes
         {
             string[] result = new string[25];
 
-            using var alphabetStream = Application.GetResourceStream(new Uri("images/templates/alphabet.jpg", UriKind.Relative)).Stream;
-            using var alphabetBitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(alphabetStream);
-            using Image<Gray, byte> alphabet = alphabetBitmap.ToImage<Gray, byte>();
+            using Image<Gray, byte> alphabet = LoadTemplate("images/templates/alphabet.jpg");
 
             var field2Size = field.Size;
             int n;
@@ -374,33 +380,25 @@ namespace WordSearchAssistant.classes
                 x2Path = "images/templates/x2.jpg";
             }
             //word x3
-            using var c3Stream = Application.GetResourceStream(new Uri(c3Path, UriKind.Relative)).Stream;
-            using var c3Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(c3Stream);
-            using Image<Gray, byte> c3Template = c3Bitmap.ToImage<Gray, byte>();
+            using Image<Gray, byte> c3Template = LoadTemplate(c3Path);
             using var c3Match = field.MatchTemplate(c3Template, TemplateMatchingType.CcoeffNormed);
             c3Match.MinMax(out _, out _, out _, out max_loc);
             int cx1 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //word x2
-            using var c2Stream = Application.GetResourceStream(new Uri(c2Path, UriKind.Relative)).Stream;
-            using var c2Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(c2Stream);
-            using Image<Gray, byte> c2Template = c2Bitmap.ToImage<Gray, byte>();
+            using Image<Gray, byte> c2Template = LoadTemplate(c2Path);
             using var c2Match = field.MatchTemplate(c2Template, TemplateMatchingType.CcoeffNormed);
             c2Match.MinMax(out _, out _, out _, out max_loc);
             int cx2 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //letter x3
-            using var x3Stream = Application.GetResourceStream(new Uri(x3Path, UriKind.Relative)).Stream;
-            using var x3Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(x3Stream);
-            using Image<Gray, byte> x3Template = x3Bitmap.ToImage<Gray, byte>();
+            using Image<Gray, byte> x3Template = LoadTemplate(x3Path);
             using var x3Match = field.MatchTemplate(x3Template, TemplateMatchingType.CcoeffNormed);
             x3Match.MinMax(out _, out _, out _, out max_loc);
             int cx3 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //letter x2
-            using var x2Stream = Application.GetResourceStream(new Uri(x2Path, UriKind.Relative)).Stream;
-            using var x2Bitmap = (System.Drawing.Bitmap)System.Drawing.Image.FromStream(x2Stream);
-            using Image<Gray, byte> x2Template = x2Bitmap.ToImage<Gray, byte>();
+            using Image<Gray, byte> x2Template = LoadTemplate(x2Path);
             using var x2Match = field.MatchTemplate(x2Template, TemplateMatchingType.CcoeffNormed);
             x2Match.MinMax(out _, out _, out _, out max_loc);
             int cx2_2 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
