@@ -38,32 +38,32 @@ namespace WordSearchAssistant.classes
 
         public Settings()
         {
-            Mode = "КЗ";
-            Input = "Ручной";
+            Mode = Const.DefaultMode;
+            Input = Const.DefaultInput;
             FtpList = new ObservableCollection<FtpEl>();
             FtpList.Add(new FtpEl { FtpName = "Пикачу", FtpIp = "192.168.0.101", FtpPort = "2221", FtpPath = "\\Camera\\Screenshots\\" });
             ScreenshotFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Screenshots";
-            ScreenshotNumber = 100;
-            LengthKz = "";
-            LengthLk = "2-7";
-            LengthTour = "4, 6, 8, 10, 12, 14";
-            LengthGraal = "8-13";
+            ScreenshotNumber = Const.DefaultScreenshotNumber;
+            LengthKz = Const.DefaultLengthKz;
+            LengthLk = Const.DefaultLengthLk;
+            LengthTour = Const.DefaultLengthTour;
+            LengthGraal = Const.DefaultLengthGraal;
             LengthKzList = Support.LengthToList(LengthKz);
             LengthLkList = Support.LengthToList(LengthLk);
             LengthTourList = Support.LengthToList(LengthTour);
             LengthGraalList = Support.LengthToList(LengthGraal);
-            SortKz = "по кол-ву очков (убыв.)";
-            SortLk = "по кол-ву очков (убыв.)";
-            SortTour = "по длине слов (убыв.)";
+            SortKz = Const.DefaultSortKz;
+            SortLk = Const.DefaultSortLk;
+            SortTour = Const.DefaultSortTour;
             EndsGraalList = Const.DefaultEndsGraalList;
             EndsGraal = Support.GetEndsGraal(EndsGraalList);
-            NumberWords = 500;
-            MMin = 15;
-            KMin = 4;
-            WeightValueNumberWords = 25;
-            WeightValueLengthWords = 25;
-            WeightValuePointsWords = 25;
-            WeightValuePointsLetter = 25;
+            NumberWords = Const.DefaultNumberWords;
+            MMin = Const.DefaultMMin;
+            KMin = Const.DefaultKMin;
+            WeightValueNumberWords = Const.DefaultWeightValueNumberWords;
+            WeightValueLengthWords = Const.DefaultWeightValueLengthWords;
+            WeightValuePointsWords = Const.DefaultWeightValuePointsWords;
+            WeightValuePointsLetter = Const.DefaultWeightValuePointsLetter;
         }
 
         public int UpdateSettings(SettingsWindow settingsWindow)

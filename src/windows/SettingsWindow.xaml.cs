@@ -225,61 +225,61 @@ namespace WordSearchAssistant.windows
         private void button_Default(object sender, RoutedEventArgs e)
         {
             // Инициализация режима по умолчанию
-            ComboBoxDefaultMode.SelectedItem = "КЗ";
+            ComboBoxDefaultMode.SelectedItem = Const.DefaultMode;
 
             // Инициализация источника ввода по умолчанию
-            ComboBoxDefaultInput.SelectedItem = "Ручной";
+            ComboBoxDefaultInput.SelectedItem = Const.DefaultInput;
 
             // Инициализация Количество сохраняемых скриншотов
-            TextBoxScreenshotNumber.Text = 100.ToString();
+            TextBoxScreenshotNumber.Text = Const.DefaultScreenshotNumber.ToString();
 
             // Инициализация папки для скриншотов 
             TextBoxScreenshotsFolder.Text = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Screenshots";
 
             // Инициализация "Максимальное количество искомых слов"
-            TextBoxNumberWords.Text = 500.ToString();
+            TextBoxNumberWords.Text = Const.DefaultNumberWords.ToString();
 
             // Инициализация M - мин для смены основы грааля
-            TextBoxMMin.Text = 15.ToString();
+            TextBoxMMin.Text = Const.DefaultMMin.ToString();
 
             // Инициализация K - мин для смены окончания грааля
-            TextBoxKMin.Text = 4.ToString();
+            TextBoxKMin.Text = Const.DefaultKMin.ToString();
 
             // Инициализация параметра оценки "Количество слов"
-            TextBoxWeightValueNumberWords.Text = 25.ToString();
+            TextBoxWeightValueNumberWords.Text = Const.DefaultWeightValueNumberWords.ToString();
 
             // Инициализация параметра оценки "Длина слов"
-            TextBoxWeightValueLengthWords.Text = 25.ToString();
+            TextBoxWeightValueLengthWords.Text = Const.DefaultWeightValueLengthWords.ToString();
 
             // Инициализация параметра оценки "Очки за слова"
-            TextBoxWeightValuePointsWords.Text = 25.ToString();
+            TextBoxWeightValuePointsWords.Text = Const.DefaultWeightValuePointsWords.ToString();
 
             // Инициализация параметра оценки "Очки за буквы"
-            TextBoxWeightValuePointsLetter.Text = 25.ToString();
+            TextBoxWeightValuePointsLetter.Text = Const.DefaultWeightValuePointsLetter.ToString();
 
             // Инициализация окончаний на Грааль
             TextBoxEndGraal.Text = Support.GetEndsGraal(Const.DefaultEndsGraalList);
 
             // Инициализация длин КЗ
-            TextBoxLengthKz.Text = "";
+            TextBoxLengthKz.Text = Const.DefaultLengthKz;
 
             // Инициализация длин ЛК
-            TextBoxLengthLk.Text = "2-7";
+            TextBoxLengthLk.Text = Const.DefaultLengthLk;
 
             // Инициализация длин Турнир
-            TextBoxLengthTour.Text = "4, 6, 8, 10, 12, 14";
+            TextBoxLengthTour.Text = Const.DefaultLengthTour;
 
             // Инициализация длин Грааль
-            TextBoxLengthGraal.Text = "8-13";
+            TextBoxLengthGraal.Text = Const.DefaultLengthGraal;
 
             // Инициализация порядка сортировки КЗ
-            ComboBoxSortKz.SelectedItem = "по кол-ву очков (убыв.)";
+            ComboBoxSortKz.SelectedItem = Const.DefaultSortKz;
 
             // Инициализация порядка сортировки ЛК
-            ComboBoxSortLk.SelectedItem = "по кол-ву очков (убыв.)";
+            ComboBoxSortLk.SelectedItem = Const.DefaultSortLk;
 
             // Инициализация порядка сортировки Турнир
-            ComboBoxSortTour.SelectedItem = "по длине слов (убыв.)";
+            ComboBoxSortTour.SelectedItem = Const.DefaultSortTour;
 
             Support.Log(MainWindow.SessionLog, "Настройки в окне сброшены на дефолтные");
         }
