@@ -35,9 +35,9 @@ namespace WordSearchAssistant.classes
             //загрузка основного словаря
             try
             {
-                if (File.Exists("dict\\dictionary.csv"))
+                if (File.Exists(Const.Dictionary))
                 {
-                    using (StreamReader reader = new StreamReader("dict\\dictionary.csv", System.Text.Encoding.GetEncoding(1251), true))
+                    using (StreamReader reader = new StreamReader(Const.Dictionary, System.Text.Encoding.GetEncoding(1251), true))
                     {
                         string line;
                         while ((line = reader.ReadLine()) != null)
@@ -55,9 +55,9 @@ namespace WordSearchAssistant.classes
             //загрузка словаря персональных слов
             try
             {
-                if (File.Exists("dict\\personal_dictionary.csv"))
+                if (File.Exists(Const.PersonalDictionary))
                 {
-                    using (StreamReader reader = new StreamReader("dict\\personal_dictionary.csv", System.Text.Encoding.GetEncoding(1251), true))
+                    using (StreamReader reader = new StreamReader(Const.PersonalDictionary, System.Text.Encoding.GetEncoding(1251), true))
                     {
                         string line;
                         while ((line = reader.ReadLine()) != null)
@@ -75,9 +75,9 @@ namespace WordSearchAssistant.classes
             //загрузка словаря удалённых слов
             try
             {
-                if (File.Exists("dict\\dictionary_del.csv"))
+                if (File.Exists(Const.DictionaryDel))
                 {
-                    using (StreamReader reader = new StreamReader("dict\\dictionary_del.csv", System.Text.Encoding.GetEncoding(1251), true))
+                    using (StreamReader reader = new StreamReader(Const.DictionaryDel, System.Text.Encoding.GetEncoding(1251), true))
                     {
                         string line;
                         while ((line = reader.ReadLine()) != null)
@@ -95,9 +95,9 @@ namespace WordSearchAssistant.classes
             //загрузка словаря персональных удалённых слов
             try
             {
-                if (File.Exists("dict\\personal_dictionary_del.csv"))
+                if (File.Exists(Const.PersonalDictionaryDel))
                 {
-                    using (StreamReader reader = new StreamReader("dict\\personal_dictionary_del.csv", System.Text.Encoding.GetEncoding(1251), true))
+                    using (StreamReader reader = new StreamReader(Const.PersonalDictionaryDel, System.Text.Encoding.GetEncoding(1251), true))
                     {
                         string line;
                         while ((line = reader.ReadLine()) != null)
@@ -230,8 +230,8 @@ namespace WordSearchAssistant.classes
         {
             for (int i = 0; i < 25; i++)
             {
-                if (point.X >= Const.Cells[i, 0] && point.X <= Const.Cells[i, 0] + 64 &&
-                    point.Y >= Const.Cells[i, 1] && point.Y <= Const.Cells[i, 1] + 64)
+                if (point.X >= Const.Cells[i, 0] && point.X <= Const.Cells[i, 0] + Const.CellBorderWidth &&
+                    point.Y >= Const.Cells[i, 1] && point.Y <= Const.Cells[i, 1] + Const.CellBorderWidth)
                 {
                     return i;
                 }
@@ -248,8 +248,8 @@ namespace WordSearchAssistant.classes
         {
             for (int i = 0; i < 4; i++)
             {
-                if (point.X >= Const.Cxs[i, 0] && point.X <= Const.Cxs[i, 0] + 48 &&
-                    point.Y >= Const.Cxs[i, 1] && point.Y <= Const.Cxs[i, 1] + 48)
+                if (point.X >= Const.Cxs[i, 0] && point.X <= Const.Cxs[i, 0] + Const.CxBorderWidth &&
+                    point.Y >= Const.Cxs[i, 1] && point.Y <= Const.Cxs[i, 1] + Const.CxBorderWidth)
                 {
                     return i;
                 }
@@ -266,8 +266,8 @@ namespace WordSearchAssistant.classes
         {
             for (int i = 0; i < 5; i++)
             {
-                if (point.X >= Const.Layers[i, 0] && point.X <= Const.Layers[i, 0] + 58 &&
-                    point.Y >= Const.Layers[i, 1] && point.Y <= Const.Layers[i, 1] + 36)
+                if (point.X >= Const.Layers[i, 0] && point.X <= Const.Layers[i, 0] + Const.LayerBorderWidth &&
+                    point.Y >= Const.Layers[i, 1] && point.Y <= Const.Layers[i, 1] + Const.LayerBorderHeight)
                 {
                     return i;
                 }
