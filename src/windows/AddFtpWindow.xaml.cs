@@ -71,7 +71,7 @@ namespace WordSearchAssistant.windows
             try
             {
                 string jsonString = JsonSerializer.Serialize(this.SettingsWindow.MainWindow.Settings);
-                File.WriteAllText("settings.json", jsonString);
+                File.WriteAllText(Const.SettingsFile, jsonString);
                 Support.Log(this.SettingsWindow.MainWindow.SessionLog, "Настройки сохранены в файл", null);
             }
             catch (Exception ex)

@@ -74,7 +74,7 @@ namespace WordSearchAssistant.windows
             Closing += MainWindow_Closing;
 
             // подготавливаем папку для логов
-            var dirLog = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Log";
+            var dirLog = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\" + Const.DirLog;
             if (!Directory.Exists(dirLog))
             {
                 Directory.CreateDirectory(dirLog);
@@ -104,7 +104,7 @@ namespace WordSearchAssistant.windows
             {   // грузим настройки
                 // Read from the working directory; any read or parse failure falls through to
                 // defaults, so a missing or corrupt file never stops start-up.
-                var json = File.ReadAllText("settings.json");
+                var json = File.ReadAllText(Const.SettingsFile);
                 Settings = JsonSerializer.Deserialize<Settings>(json);
                 Support.Log(SessionLog, "Настройки загружены из файла");
             }
@@ -133,7 +133,7 @@ namespace WordSearchAssistant.windows
             if (Settings.FtpList.Count != 0)
                 ComboBoxFtp.SelectedIndex = 0;
             // делаем неактивным комбо-бокс FTP и кнопку FTP
-            if ((string)ComboBoxInput.SelectedValue == "Скриншоты" && (string)ButtonTestFtp.Content == "Включить")
+            if ((string)ComboBoxInput.SelectedValue == Const.InputScreenshot && (string)ButtonTestFtp.Content == "Включить")
                 ComboBoxFtp.IsEnabled = true;
             else
                 ComboBoxFtp.IsEnabled = false;
@@ -359,11 +359,11 @@ namespace WordSearchAssistant.windows
             // PreviewTextInput handler.
             Canvas.Focus();
 
-            if ((string)ComboBoxMode.SelectedValue == "КЗ"
-                || (string)ComboBoxMode.SelectedValue == "Лички"
-                || (string)ComboBoxMode.SelectedValue == "Турнир")
+            if ((string)ComboBoxMode.SelectedValue == Const.ModeKz
+                || (string)ComboBoxMode.SelectedValue == Const.ModeLk
+                || (string)ComboBoxMode.SelectedValue == Const.ModeTour)
             {
-                if ((string)ComboBoxInput.SelectedValue == "Ручной")
+                if ((string)ComboBoxInput.SelectedValue == Const.InputManual)
                 {
                     // Labels are created empty and positioned only when a letter is typed into
                     // their cell.
@@ -373,21 +373,21 @@ namespace WordSearchAssistant.windows
                         TextLetters.Add(new Label { Content = "" });
                         TextLetters[i].VerticalContentAlignment = VerticalAlignment.Center;
                         TextLetters[i].HorizontalContentAlignment = HorizontalAlignment.Center;
-                        TextLetters[i].Width = 64;
-                        TextLetters[i].Height = 64;
-                        TextLetters[i].FontSize = 30;
+                        TextLetters[i].Width = Const.LetterBorderWidth;
+                        TextLetters[i].Height = Const.LetterBorderWidth;
+                        TextLetters[i].FontSize = Const.FontSize;
                         TextLetters[i].FontWeight = Const.FontWeight;
                         MainCanvas.Children.Add(TextLetters[i]);
                     }
 
-                    RectangleLetter = new Rectangle { Height = 64, Width = 64 };
+                    RectangleLetter = new Rectangle { Height = Const.CellBorderWidth, Width = Const.CellBorderWidth };
                     Canvas.SetLeft(RectangleLetter, Const.Cells[0, 0]);
                     Canvas.SetTop(RectangleLetter, Const.Cells[0, 1]);
                     RectangleLetter.Stroke = Brushes.Coral;
                     RectangleLetter.StrokeThickness = 2;
                     MainCanvas.Children.Add(RectangleLetter);
 
-                    RectangleCx = new Rectangle { Height = 48, Width = 48 };
+                    RectangleCx = new Rectangle { Height = Const.CxBorderWidth, Width = Const.CxBorderWidth };
                     Canvas.SetLeft(RectangleCx, Const.Cxs[0, 0]);
                     Canvas.SetTop(RectangleCx, Const.Cxs[0, 1]);
                     RectangleCx.Stroke = Brushes.Coral;
@@ -396,11 +396,11 @@ namespace WordSearchAssistant.windows
                     MainCanvas.Children.Add(RectangleCx);
                     FlagInput = true;
                     // Tournament has no bonus cells, so its bonus icons are never shown.
-                    if ((string)ComboBoxMode.SelectedValue != "Турнир") CxImage.Visibility = Visibility.Visible;
+                    if ((string)ComboBoxMode.SelectedValue != Const.ModeTour) CxImage.Visibility = Visibility.Visible;
                 }
             }
 
-            if ((string)ComboBoxMode.SelectedValue == "Грааль" && (string)ComboBoxInput.SelectedValue == "Ручной")
+            if ((string)ComboBoxMode.SelectedValue == Const.ModeGraal && (string)ComboBoxInput.SelectedValue == Const.InputManual)
             {
                 TextLetters = new List<Label> { };
                 // All 125 labels are created up front, hidden; only the current layer's 25 are
@@ -410,10 +410,10 @@ namespace WordSearchAssistant.windows
                     TextLetters.Add(new Label { Content = "" });
                     TextLetters[i].VerticalContentAlignment = VerticalAlignment.Center;
                     TextLetters[i].HorizontalContentAlignment = HorizontalAlignment.Center;
-                    TextLetters[i].Width = 64;
-                    TextLetters[i].Height = 64;
+                    TextLetters[i].Width = Const.LetterBorderWidth;
+                    TextLetters[i].Height = Const.LetterBorderWidth;
                     TextLetters[i].Visibility = Visibility.Hidden;
-                    TextLetters[i].FontSize = 30;
+                    TextLetters[i].FontSize = Const.FontSize;
                     TextLetters[i].FontWeight = Const.FontWeight;
                     MainCanvas.Children.Add(TextLetters[i]);
                 }
@@ -422,7 +422,7 @@ namespace WordSearchAssistant.windows
                     TextLetters[i].Visibility = Visibility.Visible;
                 }
 
-                RectangleLetter = new Rectangle { Height = 64, Width = 64 };
+                RectangleLetter = new Rectangle { Height = Const.CellBorderWidth, Width = Const.CellBorderWidth };
                 Canvas.SetLeft(RectangleLetter, Const.Cells[0, 0]);
                 Canvas.SetTop(RectangleLetter, Const.Cells[0, 1]);
                 RectangleLetter.Stroke = Brushes.Coral;
@@ -430,7 +430,7 @@ namespace WordSearchAssistant.windows
                 MainCanvas.Children.Add(RectangleLetter);
                 CxImage.Visibility = Visibility.Visible;
 
-                RectangleCx = new Rectangle { Height = 48, Width = 48 };
+                RectangleCx = new Rectangle { Height = Const.CxBorderWidth, Width = Const.CxBorderWidth };
                 Canvas.SetLeft(RectangleCx, Const.Cxs[0, 0]);
                 Canvas.SetTop(RectangleCx, Const.Cxs[0, 1]);
                 RectangleCx.Stroke = Brushes.Coral;
@@ -439,7 +439,7 @@ namespace WordSearchAssistant.windows
                 MainCanvas.Children.Add(RectangleCx);
 
                 LayersImage.Visibility = Visibility.Visible;
-                RectangleLayer = new Rectangle { Height = 36, Width = 58 };
+                RectangleLayer = new Rectangle { Height = Const.LayerBorderHeight, Width = Const.LayerBorderWidth };
                 Canvas.SetLeft(RectangleLayer, Const.Layers[0, 0]);
                 Canvas.SetTop(RectangleLayer, Const.Layers[0, 1]);
                 RectangleLayer.Stroke = Brushes.Coral;
@@ -450,7 +450,7 @@ namespace WordSearchAssistant.windows
 
             // Screenshot input builds no labels or frames here; bgwScreenshots_RunWorkerCompleted
             // draws the recognised grid.
-            if ((string)ComboBoxInput.SelectedValue == "Скриншоты")
+            if ((string)ComboBoxInput.SelectedValue == Const.InputScreenshot)
             {
                 // запуск обработчика для скриншотов
                 var task = new ScreenInput((string)ComboBoxMode.SelectedValue, Settings.ScreenshotFolder);
@@ -477,11 +477,11 @@ namespace WordSearchAssistant.windows
             FlagInput = false;
             FlagFind = true;
             // скрыть пустую рамку ввода
-            if ((string)ComboBoxInput.SelectedValue == "Ручной")
+            if ((string)ComboBoxInput.SelectedValue == Const.InputManual)
             {
                 RectangleLetter.Visibility = Visibility.Hidden;
                 RectangleCx.Visibility = Visibility.Hidden;
-                if ((string)ComboBoxMode.SelectedValue == "Грааль")
+                if ((string)ComboBoxMode.SelectedValue == Const.ModeGraal)
                 {
                     RectangleLayer.Visibility = Visibility.Hidden;
                 }
@@ -609,7 +609,7 @@ namespace WordSearchAssistant.windows
         // изменение в комбо с выбором ввода, для FTP
         private void ComboBoxInput_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if ((string)ComboBoxInput.SelectedValue != "Скриншоты")
+            if ((string)ComboBoxInput.SelectedValue != Const.InputScreenshot)
             {
                 ComboBoxFtp.IsEnabled = false;
                 ButtonTestFtp.IsEnabled = false;
@@ -635,11 +635,11 @@ namespace WordSearchAssistant.windows
                 if (c >= 1040 && c <= 1103 && RectangleLetter.IsVisible)
                 {
                     // буквы КЗ, Лички
-                    if ((string)ComboBoxMode.SelectedValue == "КЗ"
-                        || (string)ComboBoxMode.SelectedValue == "Лички"
-                        || (string)ComboBoxMode.SelectedValue == "Турнир")
+                    if ((string)ComboBoxMode.SelectedValue == Const.ModeKz
+                        || (string)ComboBoxMode.SelectedValue == Const.ModeLk
+                        || (string)ComboBoxMode.SelectedValue == Const.ModeTour)
                     {
-                        if ((string)ComboBoxInput.SelectedValue == "Ручной")
+                        if ((string)ComboBoxInput.SelectedValue == Const.InputManual)
                         {
                             TextLetters[ActiveLetter].Content = c.ToString().ToUpper();
                             Canvas.SetLeft(TextLetters[ActiveLetter], Const.Cells[ActiveLetter, 0]);
@@ -659,7 +659,7 @@ namespace WordSearchAssistant.windows
                             else
                             {   // активное значение 24
                                 RectangleLetter.Visibility = Visibility.Hidden;
-                                if ((string)ComboBoxMode.SelectedValue != "Турнир")
+                                if ((string)ComboBoxMode.SelectedValue != Const.ModeTour)
                                 {
                                     Canvas.SetLeft(RectangleCx, Const.Cxs[0, 0]);
                                     Canvas.SetTop(RectangleCx, Const.Cxs[0, 1]);
@@ -671,7 +671,7 @@ namespace WordSearchAssistant.windows
                     }
 
                     // буквы ГРААЛь
-                    if ((string)ComboBoxMode.SelectedValue == "Грааль" && (string)ComboBoxInput.SelectedValue == "Ручной")
+                    if ((string)ComboBoxMode.SelectedValue == Const.ModeGraal && (string)ComboBoxInput.SelectedValue == Const.InputManual)
                     {
                         // Example: layer 2, cell 7 maps to label and letter index 7 + 25 * 2 = 57.
                         TextLetters[ActiveLetter + 25 * ActiveLayer].Content = c.ToString().ToUpper();
@@ -726,11 +726,11 @@ namespace WordSearchAssistant.windows
         {
             if (!FlagInput) return;
             // буквы КЗ, Лички
-            if ((string)ComboBoxMode.SelectedValue == "КЗ"
-                || (string)ComboBoxMode.SelectedValue == "Лички"
-                || (string)ComboBoxMode.SelectedValue == "Турнир")
+            if ((string)ComboBoxMode.SelectedValue == Const.ModeKz
+                || (string)ComboBoxMode.SelectedValue == Const.ModeLk
+                || (string)ComboBoxMode.SelectedValue == Const.ModeTour)
             {
-                if ((string)ComboBoxInput.SelectedValue == "Ручной")
+                if ((string)ComboBoxInput.SelectedValue == Const.InputManual)
                 {
                     // определяем клик по букве
                     Point p = e.GetPosition(MainCanvas);
@@ -812,7 +812,7 @@ namespace WordSearchAssistant.windows
             }
 
             // буквы ГРААЛь
-            if ((string)ComboBoxMode.SelectedValue == "Грааль" && (string)ComboBoxInput.SelectedValue == "Ручной")
+            if ((string)ComboBoxMode.SelectedValue == Const.ModeGraal && (string)ComboBoxInput.SelectedValue == Const.InputManual)
             {
                 // определяем клик по букве
                 Point p = e.GetPosition(MainCanvas);
@@ -920,7 +920,7 @@ namespace WordSearchAssistant.windows
         {
             double p;
             double v = 0;
-            if ((string)ComboBoxMode.SelectedValue == "КЗ" || (string)ComboBoxMode.SelectedValue == "Лички")
+            if ((string)ComboBoxMode.SelectedValue == Const.ModeKz || (string)ComboBoxMode.SelectedValue == Const.ModeLk)
             {
                 // 25 letters plus 4 bonus cells; e.g. 20 letters and 2 bonuses give 22 * 100 / 29
                 // ≈ 75.9%.
@@ -930,7 +930,7 @@ namespace WordSearchAssistant.windows
                     if (Letters[i].Length != 0) v++;
                 }
             }
-            else if ((string)ComboBoxMode.SelectedValue == "Турнир")
+            else if ((string)ComboBoxMode.SelectedValue == Const.ModeTour)
             {
                 // Tournament counts the 25 letters only, since it has no bonus cells.
                 p = 25.0;
@@ -968,7 +968,7 @@ namespace WordSearchAssistant.windows
 
             // Ordinary modes and Грааль use different field types; only the ordinary one gives a
             // points maximum.
-            if (input != null && input.Mode != "Грааль")
+            if (input != null && input.Mode != Const.ModeGraal)
             {
                 var field = new Field(input);
                 field.FormGraph();
@@ -1124,8 +1124,8 @@ namespace WordSearchAssistant.windows
                     // = 8.
                     var rect = new Rectangle
                     {
-                        Height = 48,
-                        Width = 48,
+                        Height = Const.LetterSelectedWidth,
+                        Width = Const.LetterSelectedWidth,
                         Stroke = Const.SelectColorStroke,
                         Fill = Const.SelectColorFill,
                         StrokeThickness = 2
@@ -1143,9 +1143,9 @@ namespace WordSearchAssistant.windows
                         Content = Words[index].Word.Substring(i, 1).ToUpper(),
                         VerticalContentAlignment = VerticalAlignment.Center,
                         HorizontalContentAlignment = HorizontalAlignment.Center,
-                        Width = 64,
-                        Height = 64,
-                        FontSize = 30,
+                        Width = Const.LetterBorderWidth,
+                        Height = Const.LetterBorderWidth,
+                        FontSize = Const.FontSize,
                         FontWeight = Const.FontWeight,
                         Foreground = Const.SelectColorLetter
                     };
@@ -1159,8 +1159,8 @@ namespace WordSearchAssistant.windows
                 {
                     var rect = new Rectangle
                     {
-                        Height = 48,
-                        Width = 48,
+                        Height = Const.LetterSelectedWidth,
+                        Width = Const.LetterSelectedWidth,
                         Stroke = Const.SelectColorStroke,
                         Fill = Const.SelectColorFirst,
                         StrokeThickness = 2
@@ -1175,9 +1175,9 @@ namespace WordSearchAssistant.windows
                         Content = Words[index].Word.Substring(0, 1).ToUpper(),
                         VerticalContentAlignment = VerticalAlignment.Center,
                         HorizontalContentAlignment = HorizontalAlignment.Center,
-                        Width = 64,
-                        Height = 64,
-                        FontSize = 30,
+                        Width = Const.LetterBorderWidth,
+                        Height = Const.LetterBorderWidth,
+                        FontSize = Const.FontSize,
                         FontWeight = Const.FontWeight,
                         Foreground = Const.SelectColorLetter
                     };
@@ -1234,7 +1234,7 @@ namespace WordSearchAssistant.windows
             try
             {
                 // The file is appended to, not overwritten, in code page 1251, one word per line.
-                using var sw = new StreamWriter("dict\\personal_dictionary_del.csv", true,
+                using var sw = new StreamWriter(Const.PersonalDictionaryDel, true,
                     System.Text.Encoding.GetEncoding(1251));
                 sw.WriteLine(s);
             }
@@ -1429,7 +1429,7 @@ namespace WordSearchAssistant.windows
 
             var input = (ScreenInput)e.Argument;
             if (input != null &&
-                (input.Mode == "КЗ" || input.Mode == "Лички" || input.Mode == "Турнир"))
+                (input.Mode == Const.ModeKz || input.Mode == Const.ModeLk || input.Mode == Const.ModeTour))
             {   // для КЗ, Лички, Турнир
                 if (!Directory.Exists(input.LocalPath)) Directory.CreateDirectory(input.LocalPath);
                 // Files present when the worker starts are ignored; only screenshots saved
@@ -1482,7 +1482,7 @@ namespace WordSearchAssistant.windows
                                 string[] screenLetters = Support.GetLettersFromScreen(screen);
                                 int mlpk1 = -1, mlk2 = -1, mlk3 = -1, mlpk3 = -1;
                                 // Tournament screens have no bonus cells, so all four stay -1.
-                                if (input.Mode != "Турнир") (mlpk1, mlk2, mlk3, mlpk3) = Support.GetMultiplicesFromScreen(screen);
+                                if (input.Mode != Const.ModeTour) (mlpk1, mlk2, mlk3, mlpk3) = Support.GetMultiplicesFromScreen(screen);
 
                                 // The tuple order (letters, C3, C2, X3, X2) must match the
                                 // deconstruction in bgwScreenshots_RunWorkerCompleted.
@@ -1606,8 +1606,8 @@ namespace WordSearchAssistant.windows
             // Start locks the combo box.
             switch (ComboBoxMode.SelectedValue)
             {
-                case "КЗ":
-                case "Лички":
+                case Const.ModeKz:
+                case Const.ModeLk:
                     {   // КЗ и Лички
                         (Letters, C3, C2, X3, X2) = ((string[], int, int, int, int))e.Result;
 
@@ -1633,9 +1633,9 @@ namespace WordSearchAssistant.windows
                             TextLetters.Add(new Label { Content = Letters[i].ToUpper() });
                             TextLetters[i].VerticalContentAlignment = VerticalAlignment.Center;
                             TextLetters[i].HorizontalContentAlignment = HorizontalAlignment.Center;
-                            TextLetters[i].Width = 64;
-                            TextLetters[i].Height = 64;
-                            TextLetters[i].FontSize = 30;
+                            TextLetters[i].Width = Const.LetterBorderWidth;
+                            TextLetters[i].Height = Const.LetterBorderWidth;
+                            TextLetters[i].FontSize = Const.FontSize;
                             TextLetters[i].FontWeight = Const.FontWeight;
                             Canvas.SetLeft(TextLetters[i], Const.Cells[i, 0]);
                             Canvas.SetTop(TextLetters[i], Const.Cells[i, 1]);
@@ -1643,7 +1643,7 @@ namespace WordSearchAssistant.windows
                         }
                         break;
                     }
-                case "Турнир":
+                case Const.ModeTour:
                     {   // Турнир
                         (Letters, C3, C2, X3, X2) = ((string[], int, int, int, int))e.Result;
 
@@ -1655,9 +1655,9 @@ namespace WordSearchAssistant.windows
                             TextLetters.Add(new Label { Content = Letters[i].ToUpper() });
                             TextLetters[i].VerticalContentAlignment = VerticalAlignment.Center;
                             TextLetters[i].HorizontalContentAlignment = HorizontalAlignment.Center;
-                            TextLetters[i].Width = 64;
-                            TextLetters[i].Height = 64;
-                            TextLetters[i].FontSize = 30;
+                            TextLetters[i].Width = Const.LetterBorderWidth;
+                            TextLetters[i].Height = Const.LetterBorderWidth;
+                            TextLetters[i].FontSize = Const.FontSize;
                             TextLetters[i].FontWeight = Const.FontWeight;
                             Canvas.SetLeft(TextLetters[i], Const.Cells[i, 0]);
                             Canvas.SetTop(TextLetters[i], Const.Cells[i, 1]);
@@ -1665,7 +1665,7 @@ namespace WordSearchAssistant.windows
                         }
                         break;
                     }
-                case "Грааль":
+                case Const.ModeGraal:
                     {
                         (LettersGraal, C3, C2, X3, X2) = ((string[], int, int, int, int))e.Result;
 
@@ -1711,22 +1711,22 @@ namespace WordSearchAssistant.windows
         }
         private void MenuItem_Click_Help_000(object sender, RoutedEventArgs e)
         {
-            if (File.Exists("WordSearchAssistant.chm"))
-                System.Windows.Forms.Help.ShowHelp(null, "WordSearchAssistant.chm");
+            if (File.Exists(Const.HelpFile))
+                System.Windows.Forms.Help.ShowHelp(null, Const.HelpFile);
             else
                 MessageBox.Show("Файл справки не найден!");
         }
         private void MenuItem_Click_Help_600(object sender, RoutedEventArgs e)
         {
-            if (File.Exists("WordSearchAssistant.chm"))
-                System.Windows.Forms.Help.ShowHelp(null, "WordSearchAssistant.chm", System.Windows.Forms.HelpNavigator.TopicId, "600");
+            if (File.Exists(Const.HelpFile))
+                System.Windows.Forms.Help.ShowHelp(null, Const.HelpFile, System.Windows.Forms.HelpNavigator.TopicId, "600");
             else
                 MessageBox.Show("Файл справки не найден!");
         }
         private void MenuItem_Click_Help_700(object sender, RoutedEventArgs e)
         {
-            if (File.Exists("WordSearchAssistant.chm"))
-                System.Windows.Forms.Help.ShowHelp(null, "WordSearchAssistant.chm", System.Windows.Forms.HelpNavigator.TopicId, "700");
+            if (File.Exists(Const.HelpFile))
+                System.Windows.Forms.Help.ShowHelp(null, Const.HelpFile, System.Windows.Forms.HelpNavigator.TopicId, "700");
             else
                 MessageBox.Show("Файл справки не найден!");
         }

@@ -196,7 +196,7 @@ namespace WordSearchAssistant.windows
                         result = JsonSerializer.Serialize(MainWindow.Settings, new JsonSerializerOptions(JsonSerializerDefaults.General));
                         // The relative path resolves against the current working directory, not
                         // the executable's folder.
-                        File.WriteAllText("settings.json", result);
+                        File.WriteAllText(Const.SettingsFile, result);
                         Support.Log(MainWindow.SessionLog, "Настройки сохранены в файл");
                     }
                     catch (Exception ex)
@@ -344,7 +344,7 @@ namespace WordSearchAssistant.windows
             try
             {
                 result = JsonSerializer.Serialize(MainWindow.Settings, new JsonSerializerOptions(JsonSerializerDefaults.General));
-                File.WriteAllText("settings.json", result);
+                File.WriteAllText(Const.SettingsFile, result);
                 Support.Log(MainWindow.SessionLog, "Настройки сохранены в файл");
             }
             catch (Exception ex)
@@ -378,7 +378,7 @@ namespace WordSearchAssistant.windows
             try
             {
                 result = JsonSerializer.Serialize(MainWindow.Settings, new JsonSerializerOptions(JsonSerializerDefaults.General));
-                File.WriteAllText("settings.json", result);
+                File.WriteAllText(Const.SettingsFile, result);
                 Support.Log(MainWindow.SessionLog, "Настройки сохранены в файл");
             }
             catch (Exception ex)
@@ -399,7 +399,7 @@ namespace WordSearchAssistant.windows
             try
             {
                 result = JsonSerializer.Serialize(MainWindow.Settings, new JsonSerializerOptions(JsonSerializerDefaults.General));
-                File.WriteAllText("settings.json", result);
+                File.WriteAllText(Const.SettingsFile, result);
                 Support.Log(MainWindow.SessionLog, "Настройки сохранены в файл");
             }
             catch (Exception ex)
