@@ -356,7 +356,7 @@ namespace WordSearchAssistant.classes
         /// </summary>
         /// <param name="field"></param>
         /// <returns></returns>
-        public static (int cx1, int cx2, int cx3, int cx2_2) GetMultiplicesFromScreen(Image<Gray, byte> field)
+        public static (int c3, int c2, int x3, int x2) GetMultiplicesFromScreen(Image<Gray, byte> field)
         {
             int k;
             string c3Path, c2Path, x3Path, x2Path;
@@ -383,27 +383,27 @@ namespace WordSearchAssistant.classes
             using Image<Gray, byte> c3Template = LoadTemplate(c3Path);
             using var c3Match = field.MatchTemplate(c3Template, TemplateMatchingType.CcoeffNormed);
             c3Match.MinMax(out _, out _, out _, out max_loc);
-            int cx1 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
+            int c3 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //word x2
             using Image<Gray, byte> c2Template = LoadTemplate(c2Path);
             using var c2Match = field.MatchTemplate(c2Template, TemplateMatchingType.CcoeffNormed);
             c2Match.MinMax(out _, out _, out _, out max_loc);
-            int cx2 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
+            int c2 = (5 * ((max_loc[0].Y - 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //letter x3
             using Image<Gray, byte> x3Template = LoadTemplate(x3Path);
             using var x3Match = field.MatchTemplate(x3Template, TemplateMatchingType.CcoeffNormed);
             x3Match.MinMax(out _, out _, out _, out max_loc);
-            int cx3 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
+            int x3 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
 
             //letter x2
             using Image<Gray, byte> x2Template = LoadTemplate(x2Path);
             using var x2Match = field.MatchTemplate(x2Template, TemplateMatchingType.CcoeffNormed);
             x2Match.MinMax(out _, out _, out _, out max_loc);
-            int cx2_2 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
+            int x2 = (5 * ((max_loc[0].Y + 50) / 136) + ((max_loc[0].X + 50) / k));
 
-            return (cx1, cx2, cx3, cx2_2);
+            return (c3, c2, x3, x2);
         }
 
 

@@ -584,8 +584,7 @@ namespace WordSearchAssistant.windows
 
             // Runs off the UI thread, so it works only on the strings copied into KarasInput,
             // never on the text boxes.
-            var words = Karas.FindCombinations((KarasInput)e.Argument);
-            e.Result = words;
+            e.Result = Karas.FindCombinations((KarasInput)e.Argument);
         }
         private void bgwKaras_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
@@ -966,8 +965,8 @@ namespace WordSearchAssistant.windows
 
             var input = (FindInput)e.Argument;
 
-            // Ordinary modes and Грааль use different field types; only the ordinary one gives a
-            // points maximum.
+            // Ordinary modes and Грааль use different field types; only the ordinary one is sorted
+            // by the settings, which decides the column to show.
             if (input != null && input.Mode != Const.ModeGraal)
             {
                 var field = new Field(input);
@@ -984,9 +983,8 @@ namespace WordSearchAssistant.windows
 
                 field.FirstSortWords();     // сортировка наборов слов для исключения повторений
                 field.DiscardDuplicates();  // отброс повторений
-                int maxPoints = field.SortWords();  // сортировка выдачи результата
-                var res = (field.Words, maxPoints);
-                e.Result = res;
+                int column = field.SortWords();  // сортировка выдачи результата
+                e.Result = (field.Words, column);
             }
             else
             {   // для Грааля
@@ -1003,10 +1001,8 @@ namespace WordSearchAssistant.windows
                 field.FirstSortWords();     // сортировка наборов слов для исключения повторений
                 field.DiscardDuplicates();  // отброс повторений
                 field.GroupWords();  // группировка слов
-                // Грааль has no points maximum, so 0 goes in its place to keep the same tuple
-                // shape as above.
-                var res = (field.Words, 0);
-                e.Result = res;
+                // Грааль keeps the order of its groups, and the list shows the points column.
+                e.Result = (field.Words, Const.ColPoints);
             }
         }
         // прогресс в фоновом потоке
@@ -1480,14 +1476,13 @@ namespace WordSearchAssistant.windows
                                 }
 
                                 string[] screenLetters = Support.GetLettersFromScreen(screen);
-                                int mlpk1 = -1, mlk2 = -1, mlk3 = -1, mlpk3 = -1;
+                                int c3 = -1, c2 = -1, x3 = -1, x2 = -1;
                                 // Tournament screens have no bonus cells, so all four stay -1.
-                                if (input.Mode != Const.ModeTour) (mlpk1, mlk2, mlk3, mlpk3) = Support.GetMultiplicesFromScreen(screen);
+                                if (input.Mode != Const.ModeTour) (c3, c2, x3, x2) = Support.GetMultiplicesFromScreen(screen);
 
                                 // The tuple order (letters, C3, C2, X3, X2) must match the
                                 // deconstruction in bgwScreenshots_RunWorkerCompleted.
-                                var res = (screenLetters, mlpk1, mlk2, mlk3, mlpk3);
-                                e.Result = res;
+                                e.Result = (screenLetters, c3, c2, x3, x2);
 
                                 Support.Log(SessionLog, "Изображение распознано");
                             }
@@ -1569,9 +1564,8 @@ namespace WordSearchAssistant.windows
                                 if (counter != 0) continue;
 
                                 // The bonus cells are read from the fifth screenshot only.
-                                var (mlpk1, mlk2, mlk3, mlpk3) = Support.GetMultiplicesFromScreen(screen);
-                                var res = (screenLetters, mlpk1, mlk2, mlk3, mlpk3);
-                                e.Result = res;
+                                var (c3, c2, x3, x2) = Support.GetMultiplicesFromScreen(screen);
+                                e.Result = (screenLetters, c3, c2, x3, x2);
                             }
                             catch (Exception exception)
                             {

@@ -320,13 +320,13 @@ namespace WordSearchAssistant.windows
             // showing the same server. This relies on that combo box listing FtpList in the same
             // order. For example, with A, B, C, the combo on A (0) and row 1 moved up, the list
             // becomes B, A, C and the combo moves to 1, still A.
-            bool necomFlag = false;
-            bool oldnecomFlag = false;
+            bool comboOnSelected = false;
+            bool comboOnNeighbour = false;
             int i = ListViewFtp.SelectedIndex;
             if (MainWindow.ComboBoxFtp.SelectedIndex == i)
-                necomFlag = true;
+                comboOnSelected = true;
             if (MainWindow.ComboBoxFtp.SelectedIndex == i - 1)
-                oldnecomFlag = true;
+                comboOnNeighbour = true;
             // i is at least 1 here because Up is disabled at index 0.
             FtpEl ftpItem = MainWindow.Settings.FtpList[i];
             MainWindow.Settings.FtpList[i] = MainWindow.Settings.FtpList[i - 1];
@@ -334,9 +334,9 @@ namespace WordSearchAssistant.windows
             // This raises SelectionChanged, so the button states are recalculated for the new
             // position.
             ListViewFtp.SelectedIndex = i - 1;
-            if (necomFlag)
+            if (comboOnSelected)
                 MainWindow.ComboBoxFtp.SelectedIndex = i - 1;
-            if (oldnecomFlag)
+            if (comboOnNeighbour)
                 MainWindow.ComboBoxFtp.SelectedIndex = i;
 
             string result;
@@ -357,21 +357,21 @@ namespace WordSearchAssistant.windows
         private void button_Down_Ftp(object sender, RoutedEventArgs e)
         {
             Support.Log(MainWindow.SessionLog, $"Нажата кнопка Вниз");
-            bool necomFlag = false;
-            bool oldnecomFlag = false;
+            bool comboOnSelected = false;
+            bool comboOnNeighbour = false;
             int i = ListViewFtp.SelectedIndex;
             if (MainWindow.ComboBoxFtp.SelectedIndex == i)
-                necomFlag = true;
+                comboOnSelected = true;
             if (MainWindow.ComboBoxFtp.SelectedIndex == i + 1)
-                oldnecomFlag = true;
+                comboOnNeighbour = true;
             // i + 1 is below Count here because Down is disabled on the last row.
             FtpEl ftpItem = MainWindow.Settings.FtpList[i];
             MainWindow.Settings.FtpList[i] = MainWindow.Settings.FtpList[i + 1];
             MainWindow.Settings.FtpList[i + 1] = ftpItem;
             ListViewFtp.SelectedIndex = i + 1;
-            if (necomFlag)
+            if (comboOnSelected)
                 MainWindow.ComboBoxFtp.SelectedIndex = i + 1;
-            if (oldnecomFlag)
+            if (comboOnNeighbour)
                 MainWindow.ComboBoxFtp.SelectedIndex = i;
 
             string result;
