@@ -325,9 +325,8 @@ namespace WordSearchAssistant.classes
 
             using Image<Gray, byte> alphabet = LoadTemplate("images/templates/alphabet.jpg");
 
-            var field2Size = field.Size;
             int n;
-            if (field2Size.Width == 652)
+            if (field.Size.Width == 652)
             {
                 n = 652 / 5;
             }
@@ -362,8 +361,7 @@ namespace WordSearchAssistant.classes
             string c3Path, c2Path, x3Path, x2Path;
             System.Drawing.Point[] max_loc;
 
-            var field2Size = field.Size;
-            if (field2Size.Width == 652)
+            if (field.Size.Width == 652)
             {
                 k = 130;
                 c3Path = "images/templates/c3_iPhone13.jpg";

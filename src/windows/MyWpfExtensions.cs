@@ -13,8 +13,7 @@ namespace WordSearchAssistant.windows
         public static System.Windows.Forms.IWin32Window GetIWin32Window(this Visual visual)
             {
             var source = PresentationSource.FromVisual(visual) as HwndSource;
-            System.Windows.Forms.IWin32Window win = new OldWindow(source.Handle);
-            return win;
+            return new OldWindow(source.Handle);
             }
 
         /// <summary>
