@@ -1348,9 +1348,11 @@ namespace WordSearchAssistant.windows
                     newFiles.ExceptWith(oldFiles);
                     if (newFiles.Count != 0)
                     {
-                        // One new file is handled per poll; others wait for the next pass. One
-                        // that is not empty goes first, so a file that stays empty holds up none.
-                        string fileName = newFiles.FirstOrDefault(f => task.FtpClient.GetFileSize(task.FtpPath + f) != 0) ?? newFiles.ElementAt(0);
+                        // One new file is handled per poll; others wait for the next pass. A
+                        // zero-size file is left unmarked and checked again on later polls, until
+                        // its writer has put data in it; it holds up none of the others.
+                        string fileName = newFiles.FirstOrDefault(f => task.FtpClient.GetFileSize(task.FtpPath + f) != 0);
+                        if (fileName == null) continue;
                         string localFile = task.LocalPath + "\\" + fileName;
                         // A server name such as "..\x.png" resolves outside the screenshot folder;
                         // it is skipped and marked as seen so it is not checked again.
@@ -1360,15 +1362,10 @@ namespace WordSearchAssistant.windows
                             oldFiles.Add(fileName);
                             continue;
                         }
-                        // A zero-size file is left unmarked and checked again on later polls,
-                        // until its writer has put data in it.
-                        if (task.FtpClient.GetFileSize(task.FtpPath + fileName) != 0)
-                        {
-                            // The file is marked as seen only after a download succeeds; a failed
-                            // download throws and ends the worker.
-                            task.FtpClient.DownloadFile(localFile, task.FtpPath + fileName);
-                            oldFiles.Add(fileName);
-                        }
+                        // The file is marked as seen only after a download succeeds; a failed
+                        // download throws and ends the worker.
+                        task.FtpClient.DownloadFile(localFile, task.FtpPath + fileName);
+                        oldFiles.Add(fileName);
                     }
                 }
             }
